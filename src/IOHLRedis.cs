@@ -84,7 +84,7 @@ namespace RALVAVEX.Cache
         /// <param name="key">The key of the sorted set.</param>
         /// <param name="scoreMembers">An array of score-member pairs to be added/updated.</param>
         /// <returns>True if the operation was successful, false otherwise.</returns>
-        bool SortedSetAdd(string key, params (double Score, object Member)[] scoreMembers);
+        bool SortedSetAdd(string key, params (double score, object obj)[] scoreMembers);
 
         /// <summary>
         /// Returns all elements in a sorted set by their indices.

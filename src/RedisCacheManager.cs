@@ -24,7 +24,7 @@ namespace RALVAVEX.Cache
         private readonly IMemoryCache _memoryCache;
         private readonly RedisCacheOptions _options;
 
-        public RedisCacheManager(IOHLRedis redisCache, RALVAVEXMemoryCache ralvavexMemoryCache, RedisCacheOptions options)
+        public RedisCacheManager(IOHLRedis redisCache, RALVAVEXMemoryCache.RALVAVEXMemoryCache ralvavexMemoryCache, RedisCacheOptions options)
         {
             _redisCache = redisCache;
 
@@ -549,7 +549,7 @@ namespace RALVAVEX.Cache
 
             foreach (var item in list)
             {
-                await _redisCache.SortedSetAddAsync<T>(key, item);
+                await _redisCache.SortedSetAddAsync<T>(key, item, 0);
             }
             if (openRAM)
             {
