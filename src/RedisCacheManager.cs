@@ -309,7 +309,7 @@ namespace RALVAVEX.Cache
                 {
                     return _memoryCache.GetOrCreate(key, cacheEntry =>
                     {
-                        long redisTTL = Ttl(key);
+                        long redisTTL = Ttl($"{key}.ZSetList");
                         cacheEntry.AbsoluteExpirationRelativeToNow = redisTTL > 1 ? TimeSpan.FromSeconds(redisTTL) : TimeSpan.FromDays(30);
                         return _redisCache.SortedSetRangeByRank<T>(key);
                     });
@@ -492,8 +492,7 @@ namespace RALVAVEX.Cache
                 {
                     return await _memoryCache.GetOrCreateAsync(key, async cacheEntry =>
                     {
-                        // The TTL is read from the marker key, while the synchronous ZRangeList
-                        // reads the TTL of the set itself.
+                        // The TTL is read from the marker key, as in the synchronous ZRangeList.
                         long redisTTL = await TtlAsync(nameKey);
                         cacheEntry.AbsoluteExpirationRelativeToNow = redisTTL > 1 ? TimeSpan.FromSeconds(redisTTL) : TimeSpan.FromDays(30);
                         return await _redisCache.SortedSetRangeByRankAsync<T>(key);
@@ -553,10 +552,17 @@ namespace RALVAVEX.Cache
             }
             if (openRAM)
             {
-                // Unlike ZSetList, this always queues the memory invalidation and ignores
-                // IsSubscribeRemoveMemoryCache, so without a subscriber the memory copy stays
-                // stale.
-                RedisHelper.LPush(CSRedisCache.SubscribeRemoveMemoryCacheKey, key);
+                if (_options.IsSubscribeRemoveMemoryCache)
+                {
+                    RedisHelper.LPush(CSRedisCache.SubscribeRemoveMemoryCacheKey, key);
+                }
+                else
+                {
+                    if (_memoryCache.TryGetValue(key, out _))
+                    {
+                        _memoryCache.Remove(key);
+                    }
+                }
             }
         }
         /// <summary>

@@ -74,5 +74,24 @@ namespace RALVAVEX.Cache.Tests
             options.CustomParameter = "idleTimeout=20000";
             Assert.Throws<RALVAVEXException>(() => new CSRedisCache(options, new RALVAVEXMemoryCache.RALVAVEXMemoryCache()));
         }
+
+        [Fact]
+        public async Task CachedListMemoryCopyEndsWithTheMarker()
+        {
+            _cache.ZSetList("Test:Stale:a", new List<int> { 1, 2 }, TimeSpan.FromSeconds(3), openRAM: true);
+            Assert.Equal(new[] { 1, 2 }, _cache.ZRangeList<int>("Test:Stale:a", true));
+            await Task.Delay(4000);
+            Assert.Null(_cache.ZRangeList<int>("Test:Stale:a", true));
+            Assert.Equal(new[] { 3 }, _cache.ZRangeList("Test:Stale:a", () => new List<int> { 3 }, TimeSpan.FromMinutes(1), true));
+        }
+
+        [Fact]
+        public async Task CachedListAsyncWriteDropsTheLocalCopyWithoutSubscription()
+        {
+            await _cache.ZSetListAsync("Test:Stale:b", new List<int> { 1, 2 }, TimeSpan.FromMinutes(1), true);
+            Assert.Equal(new[] { 1, 2 }, await _cache.ZRangeListAsync<int>("Test:Stale:b", true));
+            await _cache.ZSetListAsync("Test:Stale:b", new List<int> { 3, 4 }, TimeSpan.FromMinutes(1), true);
+            Assert.Equal(new[] { 3, 4 }, await _cache.ZRangeListAsync<int>("Test:Stale:b", true));
+        }
     }
 }
