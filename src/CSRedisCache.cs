@@ -389,7 +389,7 @@ namespace RALVAVEX.Cache
                 }
             }
             if (!KeyExists(key)) return 0;
-            if (start != 0 && stop != -1)
+            if (start != 0 || stop != -1)
             {
                 return RedisHelper.ZRemRangeByRank(key, start, stop);
             }
@@ -415,7 +415,7 @@ namespace RALVAVEX.Cache
                 }
             }
             if (!KeyExists(key)) return 0;
-            if (start != 0 && stop != -1)
+            if (start != 0 || stop != -1)
             {
                 return await RedisHelper.ZRemRangeByRankAsync(key, start, stop);
             }

@@ -23,10 +23,12 @@ namespace RALVAVEX.Cache.Tests
         }
 
         private readonly RedisCacheManager _cache;
+        private readonly CSRedisCache _redis;
 
         public RuleTests(RedisFixture fixture)
         {
             _cache = fixture.Cache;
+            _redis = fixture.Redis;
         }
 
         [Fact]
@@ -92,6 +94,19 @@ namespace RALVAVEX.Cache.Tests
             Assert.Equal(new[] { 1, 2 }, await _cache.ZRangeListAsync<int>("Test:Stale:b", true));
             await _cache.ZSetListAsync("Test:Stale:b", new List<int> { 3, 4 }, TimeSpan.FromMinutes(1), true);
             Assert.Equal(new[] { 3, 4 }, await _cache.ZRangeListAsync<int>("Test:Stale:b", true));
+        }
+
+        [Fact]
+        public async Task SortedZRemRangeByRankRemovesOnlyTheRange()
+        {
+            IOHLRedis redis = _redis;
+            redis.KeyDelete("Test:Rank:a");
+            redis.SortedSetAdd("Test:Rank:a", (1, "a"), (2, "b"), (3, "c"));
+            Assert.Equal(1, redis.SortedZRemRangeByRank("Test:Rank:a", 0, 0));
+            Assert.Equal(new[] { "b", "c" }, redis.SortedSetRangeByRank<string>("Test:Rank:a"));
+            redis.SortedSetAdd("Test:Rank:a", (1, "a"));
+            Assert.Equal(2, await redis.SortedZRemRangeByRankAsync("Test:Rank:a", 1, -1));
+            Assert.Equal(new[] { "a" }, redis.SortedSetRangeByRank<string>("Test:Rank:a"));
         }
     }
 }
