@@ -61,15 +61,11 @@ namespace RALVAVEX.Cache
 
         public bool Set(string key, object data, int cacheTime, string keyStoredGroup = "", bool isInsertNull = true, bool isStoredParentKey = true)
         {
-            // Reports success although nothing is stored, unlike SetAsync, which reports false for
-            // the same call.
-            return true;
+            return false;
         }
 
         public async Task<bool> SetAsync(string key, object data, int cacheTime, string keyStoredGroup = "", bool isInsertNull = true, bool isStoredParentKey = true)
         {
-            // Returns false while the synchronous Set returns true, so code branching on the
-            // result acts differently on the two paths.
             return await Task.FromResult(false);
         }
 
@@ -94,18 +90,16 @@ namespace RALVAVEX.Cache
         }
 
         /// <summary>
-        /// The function is never run and no lock is taken; callers get default(T) whatever func
-        /// would have returned.
+        /// With nothing shared there is nothing to lock: func runs and its result is returned.
         /// </summary>
         public T GetDistributedLock<T>(string resource, int timeoutSeconds, Func<T> func)
         {
-            return default(T);
+            return func();
         }
 
         public Task<T> GetDistributedLockAsync<T>(string resource, int timeoutSeconds, Func<Task<T>> func)
         {
-            // As with the synchronous lock, func is not awaited or called.
-            return Task.FromResult(default(T));
+            return func();
         }
 
         public bool HSet<T>(string key, string field, T value, int expirationMinute = 1)
@@ -206,9 +200,8 @@ namespace RALVAVEX.Cache
 
         public List<T> ZRangeList<T>(string key, Func<List<T>> factory, TimeSpan expiration, bool openRAM = false)
         {
-            // The factory is never invoked, so the loader that would rebuild the data is skipped
-            // and callers get null.
-            return null;
+            // Every read misses, so the factory loads the list; a null factory gives null.
+            return factory?.Invoke();
         }
 
         public Task<List<T>> ZRangeTAsync<T>(string key, bool openRAM = false)
@@ -228,7 +221,7 @@ namespace RALVAVEX.Cache
 
         public Task<List<T>> ZRangeListAsync<T>(string key, Func<Task<List<T>>> factory, TimeSpan expiration, bool openRAM = false)
         {
-            return Task.FromResult<List<T>>(null);
+            return factory?.Invoke() ?? Task.FromResult<List<T>>(null);
         }
 
         public void ZAdd<T>(string key, T obj, double score = 0)

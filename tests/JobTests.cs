@@ -266,14 +266,19 @@ namespace RALVAVEX.Cache.Tests
         public async Task CachingOff()
         {
             ICacheManager cache = new NullCache();
-            cache.Set("Test:Null:a", 1, 10);
+            Assert.False(cache.Set("Test:Null:a", 1, 10));
             Assert.False(await cache.SetAsync("Test:Null:a", 1, 10));
             Assert.False(cache.IsSet("Test:Null:a"));
             Assert.Null(cache.Get<Item>("Test:Null:a"));
             var calls = 0;
             Assert.Equal("a", cache.Get("Test:Null:a", () => { calls++; return "a"; }));
             Assert.Equal("a", await cache.GetAsync("Test:Null:a", () => { calls++; return Task.FromResult("a"); }));
-            Assert.Equal(2, calls);
+            Assert.Equal(42, cache.GetDistributedLock("Test:Null:a", 5, () => { calls++; return 42; }));
+            Assert.Equal(7, await cache.GetDistributedLockAsync("Test:Null:a", 5, () => { calls++; return Task.FromResult(7); }));
+            Assert.Equal(new[] { 1 }, cache.ZRangeList("Test:Null:a", () => { calls++; return new List<int> { 1 }; }, TimeSpan.FromMinutes(1)));
+            Assert.Equal(new[] { 2 }, await cache.ZRangeListAsync("Test:Null:a", () => { calls++; return Task.FromResult(new List<int> { 2 }); }, TimeSpan.FromMinutes(1)));
+            Assert.Null(await cache.ZRangeListAsync<int>("Test:Null:a", null, TimeSpan.FromMinutes(1)));
+            Assert.Equal(6, calls);
         }
     }
 }
