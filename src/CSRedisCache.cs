@@ -41,11 +41,12 @@ namespace RALVAVEX.Cache
             try
             {
                 _options = options;
+                _memoryCache = ralvavexMemoryCache.Instance;
 
                 var ConnectionStrings = new List<string>();
                 var password = options.Password;
                 var dafaultDB = options.Database;
-                var ssl = options.SslHost;
+                var ssl = options.IsSsl;
                 var prefix = options.DefaultCustomKey;
                 var writeBuffer = 1024000; //上限值：1024 * 1024 * 1024 * 2
                 // Pool sizes below 10 are raised to 10; for example, a configured 4 becomes 10.
@@ -98,28 +99,30 @@ namespace RALVAVEX.Cache
                 RALVAVEXRedisExceptionLog.LogError(ex, ex.Message);
                 throw;
             }
-            // This assignment runs after the subscription is registered, so a broadcast message
-            // that arrives before it would reach the handler while _memoryCache is still null.
-            _memoryCache = ralvavexMemoryCache.Instance;
         }
 
 
 
         /// <summary>
-        /// Static, so one factory and one multiplexer are shared by all instances. The null check
-        /// is not synchronized, so concurrent first calls can each create one.
+        /// Static, so one factory and one multiplexer are shared by all instances; the first
+        /// calls create it under a lock, so only one is made.
         /// </summary>
         static RedLockFactory? _redlockFactory;
+        static readonly object _redlockFactoryLock = new object();
         RedLockFactory GetDistributedLock()
         {
             if (_redlockFactory != null)
             {
                 return _redlockFactory;
             }
-            _redlockFactory = RedLockFactory.Create(new List<RedLockMultiplexer>
+            lock (_redlockFactoryLock)
+            {
+                if (_redlockFactory == null)
+                    _redlockFactory = RedLockFactory.Create(new List<RedLockMultiplexer>
                      {
                          CreateConnectionMultiplexer()
                      }, null);
+            }
             return _redlockFactory;
         }
 
@@ -161,7 +164,7 @@ namespace RALVAVEX.Cache
             try
             {
                 var data = RedisHelper.Get<T>(key);
-                if (data is null) //缓存未命中
+                if (data is null || EqualityComparer<T>.Default.Equals(data, default) && !KeyExists(key)) //缓存未命中
                 {
                     if (factory != null)
                     {
@@ -183,7 +186,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, "redisKey:" + key + "，Error:" + ex.Message);
-                throw ex;
+                throw;
             }
         }
 
@@ -192,7 +195,7 @@ namespace RALVAVEX.Cache
             try
             {
                 var data = await RedisHelper.GetAsync<T>(key);
-                if (data is null) //缓存未命中
+                if (data is null || EqualityComparer<T>.Default.Equals(data, default) && !await RedisHelper.ExistsAsync(key)) //缓存未命中
                 {
                     if (factory != null)
                     {
@@ -213,7 +216,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, "redisKey:" + key + "，Error:" + ex.Message);
-                throw ex;
+                throw;
             }
         }
         /// <summary>
@@ -261,16 +264,16 @@ namespace RALVAVEX.Cache
         public bool Set(string key, object obj, TimeSpan? expiry = null)
         {
             // Null, or a span longer than int.MaxValue seconds, maps to -1, which is passed as "no
-            // expiry". Sub-second spans round to 0 seconds; for example, 400 ms gives 0.
+            // expiry". Part seconds round up; for example, 400 ms gives 1.
             var expire = expiry == null ? -1 :
-                (expiry.Value.TotalSeconds > int.MaxValue ? -1 : Convert.ToInt32(expiry.Value.TotalSeconds));
+                (expiry.Value.TotalSeconds > int.MaxValue ? -1 : Convert.ToInt32(Math.Ceiling(expiry.Value.TotalSeconds)));
             return RedisHelper.Set(key, obj, expire);
         }
 
         public async Task<bool> SetAsync<T>(string key, T obj, TimeSpan? expiry = null)
         {
             return await RedisHelper.SetAsync(key, obj, expiry == null ? -1 :
-                (expiry.Value.TotalSeconds > int.MaxValue ? -1 : Convert.ToInt32(expiry.Value.TotalSeconds)));
+                (expiry.Value.TotalSeconds > int.MaxValue ? -1 : Convert.ToInt32(Math.Ceiling(expiry.Value.TotalSeconds))));
         }
         /// <summary>
         /// 插入排序集合
@@ -454,7 +457,7 @@ namespace RALVAVEX.Cache
             {
 
                 RALVAVEXRedisExceptionLog.LogError(ex, ex.Message);
-                throw ex;
+                throw;
             }
         }
         public async Task<T> GetDistributedLockAsync<T>(string resource, int timeoutSeconds, Func<Task<T>> func)

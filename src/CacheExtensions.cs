@@ -88,9 +88,9 @@ namespace RALVAVEX.Cache
         /// <param name="expiry"></param>
         public static bool Set(this ICacheManager cacheManager, string key, object obj, TimeSpan expiry)
         {
-            // Rounded to whole minutes; for example, 90 seconds gives 2, and 20 seconds gives 0.
+            // Rounded up to whole minutes; for example, 90 seconds gives 2, and 20 seconds gives 1.
             // Spans beyond int range throw OverflowException.
-            var minute = Convert.ToInt32(expiry.TotalMinutes);
+            var minute = Convert.ToInt32(Math.Ceiling(expiry.TotalMinutes));
             var ret = cacheManager.Set(key, obj, minute);
             return ret;
         }
@@ -100,13 +100,13 @@ namespace RALVAVEX.Cache
         /// </summary>
         public static bool SetAsync(this ICacheManager cacheManager, string key, object obj, TimeSpan expiry)
         {
-            var minute = Convert.ToInt32(expiry.TotalMinutes);
+            var minute = Convert.ToInt32(Math.Ceiling(expiry.TotalMinutes));
             return cacheManager.Set(key, obj, minute);
         }
 
         public static async Task<bool> SetAsync<T>(this ICacheManager cacheManager, string key, T obj, TimeSpan expiry)
         {
-            var minute = Convert.ToInt32(expiry.TotalMinutes);
+            var minute = Convert.ToInt32(Math.Ceiling(expiry.TotalMinutes));
             return await cacheManager.SetAsync(key, obj, minute);
         }
         #endregion
@@ -174,10 +174,8 @@ namespace RALVAVEX.Cache
 
         public static T HGet<T>(this ICacheManager cacheManager, string key, string field, Func<T> acquire, int cacheTime = 60)
         {
-            // Existence is checked on the hash key only. If the key exists but the field is
-            // missing, HGet returns whatever the backing store yields for that field and does not
-            // call acquire.
-            if (cacheManager.IsSet(key))
+            // A hit needs the field itself in the hash; a missing field is loaded by acquire.
+            if (cacheManager.IsSet(key) && cacheManager.HGetAll<string>(key).ContainsKey(field))
             {
                 return cacheManager.HGet<T>(key, field);
             }
@@ -198,7 +196,7 @@ namespace RALVAVEX.Cache
         {
             try
             {
-                if (cacheManager.IsSet(key))
+                if (cacheManager.IsSet(key) && (await cacheManager.HGetAllAsync<string>(key)).ContainsKey(field))
                 {
                     return await cacheManager.HGetAsync<T>(key, field);
                 }
@@ -218,7 +216,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, ex.Message);
-                throw ex;
+                throw;
             }
         }
 

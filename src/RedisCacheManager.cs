@@ -103,9 +103,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, $"redisKey:{key},error:{ex.Message}");
-                // "throw ex" resets the stack trace to this method; the original trace is kept
-                // only in the log entry written above.
-                throw ex;
+                throw;
             }
 
         }
@@ -167,7 +165,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, $"redisKey:{key},error:{ex.Message}");
-                throw ex;
+                throw;
             }
         }
 
@@ -433,7 +431,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, $"redisKey:{key}，Error:{ex.Message}");
-                throw ex;
+                throw;
             }
         }
 
@@ -602,7 +600,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, $"redisKey:{key}，Error:{ex.Message}");
-                throw ex;
+                throw;
             }
         }
 
@@ -634,7 +632,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, ex.Message);
-                throw ex;
+                throw;
             }
         }
 
@@ -656,7 +654,7 @@ namespace RALVAVEX.Cache
             catch (Exception ex)
             {
                 RALVAVEXRedisExceptionLog.LogError(ex, ex.Message);
-                throw ex;
+                throw;
             }
         }
 

@@ -113,6 +113,8 @@ namespace RALVAVEX.Cache.Tests
             Assert.True(_cache.Set("Test:Read:c", "c", TimeSpan.FromMinutes(3)));
             Assert.True(await _cache.SetAsync<string>("Test:Read:c", "c", TimeSpan.FromMinutes(4)));
             Assert.InRange(_cache.Ttl("Test:Read:c"), 230, 240);
+            Assert.True(_cache.Set("Test:Read:c", "c", TimeSpan.FromSeconds(20)));
+            Assert.InRange(_cache.Ttl("Test:Read:c"), 50, 60);
 
             _redis.KeyDelete("Test:Read:d");
             Assert.Equal(7, _redis.Get("Test:Read:d", () => new Item { Id = 7 }, TimeSpan.FromSeconds(30)).Id);
@@ -121,6 +123,14 @@ namespace RALVAVEX.Cache.Tests
             _redis.KeyDelete("Test:Read:e");
             Assert.Equal(9, (await _redis.GetAsync("Test:Read:e", () => Task.FromResult(new Item { Id = 9 }), TimeSpan.FromSeconds(30))).Id);
             Assert.Equal(9, (await _redis.GetAsync<Item>("Test:Read:e", () => Task.FromResult(new Item { Id = 10 }))).Id);
+            // A value type misses as a missing key, not as its default; a stored 0 is a hit.
+            _redis.KeyDelete("Test:Read:f");
+            Assert.Equal(5, _redis.Get("Test:Read:f", () => 5, TimeSpan.FromSeconds(30)));
+            Assert.Equal(5, _redis.Get<int>("Test:Read:f"));
+            _redis.KeyDelete("Test:Read:f");
+            Assert.Equal(6, await _redis.GetAsync("Test:Read:f", () => Task.FromResult(6)));
+            _redis.Set("Test:Read:f", 0);
+            Assert.Equal(0, _redis.Get("Test:Read:f", () => 5));
         }
 
         [Fact]
@@ -226,6 +236,10 @@ namespace RALVAVEX.Cache.Tests
             Assert.Equal("v", await _cache.HGetAsync("Test:Hash:c", "f", () => { calls++; return Task.FromResult("w"); }));
             Assert.Equal(new[] { "v" }, _cache.HGetAll("Test:Hash:c", () => { calls++; return new KeyValuePair<string, string>[0]; }));
             Assert.Equal(1, calls);
+            // A field not yet in the existing hash is loaded and stored.
+            Assert.Equal("u", _cache.HGet("Test:Hash:c", "g", () => "u"));
+            Assert.Equal("u", _cache.HGet<string>("Test:Hash:c", "g"));
+            Assert.Equal("t", await _cache.HGetAsync("Test:Hash:c", "h", () => Task.FromResult("t")));
             _cache.Remove("Test:Hash:c");
             Assert.Equal(new[] { "p", "q" }, (await _cache.HGetAllAsync("Test:Hash:c", () => Task.FromResult(new[] { new KeyValuePair<string, string>("a", "p"), new KeyValuePair<string, string>("b", "q") }))).OrderBy(v => v));
             Assert.Equal("q", _cache.HGet<string>("Test:Hash:c", "b"));
