@@ -175,7 +175,7 @@ namespace RALVAVEX.Cache
         public static T HGet<T>(this ICacheManager cacheManager, string key, string field, Func<T> acquire, int cacheTime = 60)
         {
             // A hit needs the field itself in the hash; a missing field is loaded by acquire.
-            if (cacheManager.IsSet(key) && cacheManager.HGetAll<string>(key).ContainsKey(field))
+            if (cacheManager.HGetAll<string>(key)?.ContainsKey(field) == true)
             {
                 return cacheManager.HGet<T>(key, field);
             }
@@ -196,7 +196,7 @@ namespace RALVAVEX.Cache
         {
             try
             {
-                if (cacheManager.IsSet(key) && (await cacheManager.HGetAllAsync<string>(key)).ContainsKey(field))
+                if ((await cacheManager.HGetAllAsync<string>(key))?.ContainsKey(field) == true)
                 {
                     return await cacheManager.HGetAsync<T>(key, field);
                 }
