@@ -72,7 +72,7 @@ namespace RALVAVEX.Cache
 
                 client = new CSRedisClient(null, ConnectionStrings.ToArray());
 
-                RedisHelper<RedisHelper>.Initialization(client);
+                RedisHelper.Initialization(client);
 
                 if (options.IsSubscribeRemoveMemoryCache)
                 {
@@ -80,7 +80,7 @@ namespace RALVAVEX.Cache
                     // message is treated as a local memory-cache key and removed. The channel name
                     // includes the entry assembly name, so only processes of the same program
                     // receive each other's removals.
-                    RedisHelper<RedisHelper>.SubscribeListBroadcast(SubscribeRemoveMemoryCacheKey, Guid.NewGuid().ToString("N"), msg =>
+                    RedisHelper.SubscribeListBroadcast(SubscribeRemoveMemoryCacheKey, Guid.NewGuid().ToString("N"), msg =>
                     {
                         if (string.IsNullOrEmpty(msg)) return;
 
@@ -91,7 +91,7 @@ namespace RALVAVEX.Cache
                     });
                     // Gives the broadcast list key a five-hour expiry, so pushed removal messages
                     // do not accumulate indefinitely in Redis.
-                    RedisHelper<RedisHelper>.Expire(SubscribeRemoveMemoryCacheKey, TimeSpan.FromHours(5));
+                    RedisHelper.Expire(SubscribeRemoveMemoryCacheKey, TimeSpan.FromHours(5));
                 }
             }
             catch (Exception ex)
