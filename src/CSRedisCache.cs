@@ -246,8 +246,7 @@ namespace RALVAVEX.Cache
         }
         public bool KeyDelete(string[] keys)
         {
-            var result = RedisHelper.Del(keys) > 0;
-            return result;
+            return RedisHelper.Del(keys) > 0;
         }
         public bool KeyExists(string key)
         {
@@ -530,8 +529,7 @@ namespace RALVAVEX.Cache
 
         public T HGet<T>(string key, string field)
         {
-            var obj = RedisHelper.HGet<T>(key, field);
-            return obj;
+            return RedisHelper.HGet<T>(key, field);
         }
         /// <summary>
         /// 根据key获取redis内，所有的键值对
@@ -542,8 +540,7 @@ namespace RALVAVEX.Cache
         /// <returns></returns>
         public Dictionary<string, T> HGetAll<T>(string key)
         {
-            var obj = RedisHelper.HGetAll<T>(key);
-            return obj;
+            return RedisHelper.HGetAll<T>(key);
         }
 
         public async Task<bool> HSetAsync<T>(string key, string field, T value, int expirationMinute = 1)
@@ -581,8 +578,7 @@ namespace RALVAVEX.Cache
 
         public async Task<T> HGetAsync<T>(string key, string field)
         {
-            var obj = await RedisHelper.HGetAsync<T>(key, field);
-            return obj;
+            return await RedisHelper.HGetAsync<T>(key, field);
         }
         /// <summary>
         /// 根据key获取redis内，所有的键值对
@@ -593,8 +589,7 @@ namespace RALVAVEX.Cache
         /// <returns></returns>
         public async Task<Dictionary<string, T>> HGetAllAsync<T>(string key)
         {
-            var obj = await RedisHelper.HGetAllAsync<T>(key);
-            return obj;
+            return await RedisHelper.HGetAllAsync<T>(key);
         }
         /// <summary>
         /// 以秒为单位返回 key 的剩余过期时间

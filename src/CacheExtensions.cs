@@ -91,8 +91,7 @@ namespace RALVAVEX.Cache
             // Rounded up to whole minutes; for example, 90 seconds gives 2, and 20 seconds gives 1.
             // Spans beyond int range throw OverflowException.
             var minute = Convert.ToInt32(Math.Ceiling(expiry.TotalMinutes));
-            var ret = cacheManager.Set(key, obj, minute);
-            return ret;
+            return cacheManager.Set(key, obj, minute);
         }
 
         /// <summary>
